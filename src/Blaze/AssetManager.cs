@@ -96,9 +96,18 @@ namespace Blaze
             return result;
         }
 
+        /// <summary>
+        /// Reads the file of assetPath, whatever its extension, from the folder
+        /// BundlesBasePath/bundleName, as the editor does instead of loading bundles; null when
+        /// there is none.
+        /// </summary>
         public T DEV_LoadAssetFromAssetDatabase<T>(string bundleName, string assetPath) where T : UnityEngine.Object
         {
-            return null;
+            string assetFolder = Path.GetDirectoryName(Path.Combine(BundlesBasePath, bundleName, assetPath));
+            if (!Directory.Exists(assetFolder))
+                return null;
+            string file = Directory.GetFiles(assetFolder, Path.GetFileName(assetPath) + ".*").FirstOrDefault();
+            return file == null ? null : UnityEditor.AssetDatabase.LoadAssetAtPath<T>(file);
         }
 
         /// <summary>
