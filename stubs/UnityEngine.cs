@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -93,6 +94,11 @@ namespace UnityEngine
         public T GetComponent<T>() where T : class
         {
             return gameObject.GetComponent<T>();
+        }
+
+        public T[] GetComponents<T>() where T : class
+        {
+            return gameObject.components.OfType<T>().ToArray();
         }
     }
 

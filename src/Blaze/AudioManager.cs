@@ -117,12 +117,14 @@ namespace Blaze
 
         private void Start()
         {
-            UpdateMusicState();
-            UpdateSfxState();
+            // The clip goes in first: UpdateMusicState starts playback, and a source without a
+            // clip plays nothing.
             if (DefaultClip != null)
             {
                 PlayMusic(DefaultClip);
             }
+            UpdateMusicState();
+            UpdateSfxState();
 
             DEV_Log("Ready");
             Status = ManagerStatus.Ready;
