@@ -43,11 +43,6 @@ namespace UnityEngine
         {
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
-
-        public override string ToString()
-        {
-            return string.Format("({0}, {1}, {2})", x, y, z);
-        }
     }
 
     /// <summary>
@@ -117,7 +112,7 @@ namespace UnityEngine
     /// </summary>
     public class AnimationCurve
     {
-        public Keyframe[] keys;
+        private Keyframe[] keyframes;
         public WrapMode preWrapMode = WrapMode.ClampForever;
         public WrapMode postWrapMode = WrapMode.ClampForever;
 
@@ -126,12 +121,21 @@ namespace UnityEngine
             this.keys = keys;
         }
 
+        /// <summary>
+        /// A copy, both ways, as in Unity.
+        /// </summary>
+        public Keyframe[] keys
+        {
+            get { return (Keyframe[])keyframes.Clone(); }
+            set { keyframes = (Keyframe[])value.Clone(); }
+        }
+
         public float Evaluate(float time)
         {
-            if (keys.Length == 0)
+            if (keyframes.Length == 0)
                 return 0;
-            float start = keys[0].time;
-            float span = keys[keys.Length - 1].time - start;
+            float start = keyframes[0].time;
+            float span = keyframes[keyframes.Length - 1].time - start;
             WrapMode wrapMode = time < start ? preWrapMode : postWrapMode;
             if (span > 0 && (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong))
             {
@@ -141,13 +145,13 @@ namespace UnityEngine
                     time = 2 * start + span - time;
             }
             if (time <= start)
-                return keys[0].value;
-            for (int i = 1; i < keys.Length; i++)
+                return keyframes[0].value;
+            for (int i = 1; i < keyframes.Length; i++)
             {
-                if (time <= keys[i].time)
-                    return Mathf.LerpUnclamped(keys[i - 1].value, keys[i].value, (time - keys[i - 1].time) / (keys[i].time - keys[i - 1].time));
+                if (time <= keyframes[i].time)
+                    return Mathf.LerpUnclamped(keyframes[i - 1].value, keyframes[i].value, (time - keyframes[i - 1].time) / (keyframes[i].time - keyframes[i - 1].time));
             }
-            return keys[keys.Length - 1].value;
+            return keyframes[keyframes.Length - 1].value;
         }
     }
 

@@ -24,6 +24,7 @@ namespace UnityEngine
             }
             var destroyed = (Component)obj;
             destroyed.gameObject.components.Remove(destroyed);
+            EngineLoop.starting.Remove(destroyed);
             EngineLoop.coroutines.RemoveAll(c => c.owner == destroyed);
             EngineLoop.SendMessage(destroyed, "OnDestroy");
         }

@@ -76,8 +76,9 @@ namespace Blaze
 
         public Glow Glow()
         {
-            if (!glow.active)
-                glowStartAlpha = GetComponent<Graphic>().color.a;
+            var graphic = GetComponent<Graphic>();
+            if (!glow.active && graphic != null)
+                glowStartAlpha = graphic.color.a;
             return Play(glow, t => SetAlpha(glow.alpha.Evaluate(t)), null);
         }
 
@@ -157,7 +158,7 @@ namespace Blaze
             numberIncrement.to = to;
             return Play(numberIncrement, t =>
             {
-                float progress = Math.Min(t / numberIncrement.length, 1);
+                float progress = t >= numberIncrement.length ? 1 : t / numberIncrement.length;
                 SetText(((int)(from + (to - from) * progress)).ToString(numberIncrement.format));
             }, onFinish);
         }
