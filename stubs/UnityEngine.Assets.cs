@@ -183,7 +183,7 @@ namespace UnityEngine
     /// <summary>
     /// Reads file:// URLs from disk, at once: it is done when it is made.
     /// </summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         public readonly byte[] bytes;
         public readonly string error;
@@ -221,6 +221,13 @@ namespace UnityEngine
         public AssetBundle assetBundle
         {
             get { return bytes == null ? null : new AssetBundle(bytes); }
+        }
+
+        /// <summary>
+        /// The bytes are managed memory here: there is no native buffer to release.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 }

@@ -234,6 +234,7 @@ namespace Blaze
                         DEV_Log("Loaded.");
                         embeddedAssets = www.assetBundle;
                         DEV_Log("bytesDownloaded={0}, embeddedAssets={1}", www.bytesDownloaded, embeddedAssets == null ? "NOPE" : "YEP");
+                        www.Dispose();
 
                     }
                     else
@@ -347,6 +348,7 @@ namespace Blaze
                     var www = new WWW(pathOrUrl);
                     yield return www;
                     assetBundle = www.assetBundle;
+                    www.Dispose();
                 }
                 else
                 {
