@@ -183,7 +183,7 @@ namespace UnityEngine
     /// <summary>
     /// Reads file:// URLs from disk, at once: it is done when it is made.
     /// </summary>
-    public class WWW : IDisposable
+    public class WWW
     {
         public readonly byte[] bytes;
         public readonly string error;
