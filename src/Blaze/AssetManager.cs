@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using LinqWrap;
+using System.Linq;
 
 namespace Blaze
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using LinqWrap;
+using System.Linq;
 
 namespace Blaze
 {
