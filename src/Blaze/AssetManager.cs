@@ -330,7 +330,7 @@ namespace Blaze
             if (!bundles.ContainsKey(bundleName))
             {
                 Debug.LogError("Bundle key not found! -> " + bundleName);
-                yield break;;
+                yield break;
             }
 
             AssetBundleRef bundle = bundles[bundleName];
